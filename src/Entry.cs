@@ -55,8 +55,7 @@ internal sealed class Entry : BaseUnityPlugin
     private void Update()
     {
         Character localCharacter = Character.localCharacter;
-        // Losing focus or the local character drops the flag so the wheel's skipped code runs
-        // again; the carried flag is kept until the key is released.
+        // Losing focus or the local character drops the flag so the wheel's skipped code runs again.
         if (!Application.isFocused || !localCharacter)
         {
             isAccessingBackpack = false;
@@ -69,7 +68,7 @@ internal sealed class Entry : BaseUnityPlugin
         {
             if (!localCharacter.data.carriedPlayer)
             {
-                isAccessingBackpack = false;
+                isAccessingCarriedPlayersBackpack = isAccessingBackpack = false;
                 return;
             }
         }
