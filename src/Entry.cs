@@ -96,8 +96,7 @@ internal sealed class Entry : BaseUnityPlugin
         }
 
         Character? carriedCharacter = localCharacter.data.carriedPlayer;
-        Player? carriedPlayer = carriedCharacter?.player;
-        BackpackSlot? carriedPlayersBackpackSlot = carriedPlayer?.backpackSlot;
+        BackpackSlot? carriedPlayersBackpackSlot = carriedCharacter?.player?.backpackSlot;
         if (carriedPlayersBackpackSlot == null || !carriedPlayersBackpackSlot.hasBackpack) return;
 
         GUIManager.instance.OpenBackpackWheel(BackpackReference.GetFromEquippedBackpack(carriedCharacter!));
